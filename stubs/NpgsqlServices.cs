@@ -121,23 +121,25 @@ class Sql(NpgsqlCommand command)
 
     public static string List(IEnumerable<string> names) => string.Join(", ", names.Select(Q));
 
-    static string Table(DbExpressionBinding b) => Table((DbScanExpression)b.Expression) + " AS " + Q(b.VariableName);
-
     static string Table(DbScanExpression s) => Name(s.Target.Schema + "." + s.Target.Table);
 
     public string Tree(DbCommandTree tree) => tree switch
     {
         DbQueryCommandTree q => Select(q.Query),
-        DbInsertCommandTree i => $"INSERT INTO {Table(i.Target)} ({List(i.SetClauses.Select(s => ((DbPropertyExpression)((DbSetClause)s).Property).Property.Name))}) VALUES ("
+        DbInsertCommandTree i => $"INSERT INTO {From(i.Target)} ({string.Join(", ", i.SetClauses.Select(Column))}) VALUES ("
             + string.Join(", ", i.SetClauses.Select(s => E(((DbSetClause)s).Value))) + ")" + Returning(i.Returning),
-        DbUpdateCommandTree u => $"UPDATE {Table(u.Target)} SET "
-            + string.Join(", ", u.SetClauses.Select(s => $"{Q(((DbPropertyExpression)((DbSetClause)s).Property).Property.Name)} = {E(((DbSetClause)s).Value)}"))
+        DbUpdateCommandTree u => $"UPDATE {From(u.Target)} SET "
+            + string.Join(", ", u.SetClauses.Select(s => $"{Column(s)} = {E(((DbSetClause)s).Value)}"))
             + $" WHERE {E(u.Predicate)}" + Returning(u.Returning),
-        DbDeleteCommandTree d => $"DELETE FROM {Table(d.Target)} WHERE {E(d.Predicate)}",
+        DbDeleteCommandTree d => $"DELETE FROM {From(d.Target)} WHERE {E(d.Predicate)}",
         _ => throw new NotSupportedException(tree.GetType().Name)
     };
 
+    static string Column(DbModificationClause s) => Q(((DbPropertyExpression)((DbSetClause)s).Property).Property.Name);
+
     string Returning(DbExpression returning) => returning == null ? "" : " RETURNING " + Columns(returning);
+
+    string From(DbExpressionBinding b) => From(b.Expression, b.VariableName);
 
     string From(DbExpression e, string name) => (e is DbScanExpression s ? Table(s) : $"({Select(e)})") + " AS " + Q(name);
 
@@ -154,14 +156,14 @@ class Sql(NpgsqlCommand command)
             case DbScanExpression s:
                 return "SELECT * FROM " + Table(s);
             case DbFilterExpression f:
-                return $"SELECT * FROM {From(f.Input.Expression, f.Input.VariableName)} WHERE {E(f.Predicate)}";
+                return $"SELECT * FROM {From(f.Input)} WHERE {E(f.Predicate)}";
             case DbProjectExpression p when p.Input.Expression is DbSortExpression s:
                 alias[p.Input.VariableName] = s.Input.VariableName;
-                return $"SELECT {Columns(p.Projection)} FROM {From(s.Input.Expression, s.Input.VariableName)} ORDER BY {Order(s)}";
+                return $"SELECT {Columns(p.Projection)} FROM {From(s.Input)} ORDER BY {Order(s)}";
             case DbProjectExpression p:
-                return $"SELECT {Columns(p.Projection)} FROM {From(p.Input.Expression, p.Input.VariableName)}";
+                return $"SELECT {Columns(p.Projection)} FROM {From(p.Input)}";
             case DbSortExpression s:
-                return $"SELECT * FROM {From(s.Input.Expression, s.Input.VariableName)} ORDER BY {Order(s)}";
+                return $"SELECT * FROM {From(s.Input)} ORDER BY {Order(s)}";
             case DbLimitExpression l:
                 return $"{Select(l.Argument)} LIMIT {E(l.Limit)}";
             case DbGroupByExpression g:

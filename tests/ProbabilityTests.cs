@@ -5,6 +5,7 @@ using System;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
 using System.Linq;
+using System.Threading.Tasks;
 using Sellerix.Probability.DAL.Migrations;
 using Sellerix.Probability.DAL.Models;
 using Sellerix.Probability.DAL.Repository;
@@ -61,10 +62,10 @@ namespace Sellerix.Probability.DAL.Tests
         }
 
         [Fact]
-        public void CreatesOrUpdatesById()
+        public async Task CreatesOrUpdatesById()
         {
             var id = (int)Stored()[0].Id;
-            repository.CreateOrUpdateAsync(id, probability: 0.3).Wait();
+            await repository.CreateOrUpdateAsync(id, probability: 0.3);
             repository.CreateOrUpdate(id + 9, 5, 2, 9, "3", 0.1);
             context.SaveChanges();
             var rows = Stored();
