@@ -78,22 +78,22 @@ public class NpgsqlMigrationSqlGenerator : MigrationSqlGenerator
 
     static string Generate(MigrationOperation operation) => operation switch
     {
-        CreateTableOperation t => $"CREATE SCHEMA IF NOT EXISTS {Sql.Q(t.Name.Split('.')[0])}; CREATE TABLE {Sql.Name(t.Name)} ("
+        CreateTableOperation t => $"CREATE SCHEMA IF NOT EXISTS {Sql.Quote(t.Name.Split('.')[0])}; CREATE TABLE {Sql.Name(t.Name)} ("
             + string.Join(", ", t.Columns.Select(Column)) + $", PRIMARY KEY ({Sql.List(t.PrimaryKey.Columns)}))",
         AddColumnOperation a => $"ALTER TABLE {Sql.Name(a.Table)} ADD {Column(a.Column)}",
-        DropColumnOperation d => $"ALTER TABLE {Sql.Name(d.Table)} DROP COLUMN {Sql.Q(d.Name)}",
-        AddForeignKeyOperation f => $"ALTER TABLE {Sql.Name(f.DependentTable)} ADD CONSTRAINT {Sql.Q(f.Name)} FOREIGN KEY ({Sql.List(f.DependentColumns)}) REFERENCES {Sql.Name(f.PrincipalTable)} ({Sql.List(f.PrincipalColumns)})"
+        DropColumnOperation d => $"ALTER TABLE {Sql.Name(d.Table)} DROP COLUMN {Sql.Quote(d.Name)}",
+        AddForeignKeyOperation f => $"ALTER TABLE {Sql.Name(f.DependentTable)} ADD CONSTRAINT {Sql.Quote(f.Name)} FOREIGN KEY ({Sql.List(f.DependentColumns)}) REFERENCES {Sql.Name(f.PrincipalTable)} ({Sql.List(f.PrincipalColumns)})"
             + (f.CascadeDelete ? " ON DELETE CASCADE" : ""),
-        DropForeignKeyOperation f => $"ALTER TABLE {Sql.Name(f.DependentTable)} DROP CONSTRAINT {Sql.Q(f.Name)}",
-        CreateIndexOperation i => $"CREATE {(i.IsUnique ? "UNIQUE " : "")}INDEX {Sql.Q(i.Name)} ON {Sql.Name(i.Table)} ({Sql.List(i.Columns)})",
-        DropIndexOperation i => $"DROP INDEX {Sql.Q(i.Table.Split('.')[0])}.{Sql.Q(i.Name)}",
+        DropForeignKeyOperation f => $"ALTER TABLE {Sql.Name(f.DependentTable)} DROP CONSTRAINT {Sql.Quote(f.Name)}",
+        CreateIndexOperation i => $"CREATE {(i.IsUnique ? "UNIQUE " : "")}INDEX {Sql.Quote(i.Name)} ON {Sql.Name(i.Table)} ({Sql.List(i.Columns)})",
+        DropIndexOperation i => $"DROP INDEX {Sql.Quote(i.Table.Split('.')[0])}.{Sql.Quote(i.Name)}",
         DropTableOperation t => $"DROP TABLE {Sql.Name(t.Name)}",
         HistoryOperation h => string.Join("; ", h.CommandTrees.Select(new Sql(null).Tree)),
         _ => throw new NotSupportedException(operation.GetType().Name)
     };
 
     static string Column(ColumnModel c) =>
-        $"{Sql.Q(c.Name)} {(c.IsIdentity && c.Type == PrimitiveTypeKind.Int64 ? "bigserial" : Sql.Store(c.Type))}{(c.IsNullable == false ? " NOT NULL" : "")}";
+        $"{Sql.Quote(c.Name)} {(c.IsIdentity && c.Type == PrimitiveTypeKind.Int64 ? "bigserial" : Sql.Store(c.Type))}{(c.IsNullable == false ? " NOT NULL" : "")}";
 }
 
 class Sql(NpgsqlCommand command)
@@ -115,11 +115,11 @@ class Sql(NpgsqlCommand command)
 
     public static string Store(TypeUsage type) => Store(((PrimitiveType)type.EdmType).PrimitiveTypeKind);
 
-    public static string Q(string name) => $"\"{name}\"";
+    public static string Quote(string name) => $"\"{name}\"";
 
-    public static string Name(string name) => string.Join(".", name.Split('.').Select(Q));
+    public static string Name(string name) => string.Join(".", name.Split('.').Select(Quote));
 
-    public static string List(IEnumerable<string> names) => string.Join(", ", names.Select(Q));
+    public static string List(IEnumerable<string> names) => string.Join(", ", names.Select(Quote));
 
     static string Table(DbScanExpression s) => Name(s.Target.Schema + "." + s.Target.Table);
 
@@ -127,27 +127,27 @@ class Sql(NpgsqlCommand command)
     {
         DbQueryCommandTree q => Select(q.Query),
         DbInsertCommandTree i => $"INSERT INTO {From(i.Target)} ({string.Join(", ", i.SetClauses.Select(Column))}) VALUES ("
-            + string.Join(", ", i.SetClauses.Select(s => E(((DbSetClause)s).Value))) + ")" + Returning(i.Returning),
+            + string.Join(", ", i.SetClauses.Select(s => Scalar(((DbSetClause)s).Value))) + ")" + Returning(i.Returning),
         DbUpdateCommandTree u => $"UPDATE {From(u.Target)} SET "
-            + string.Join(", ", u.SetClauses.Select(s => $"{Column(s)} = {E(((DbSetClause)s).Value)}"))
-            + $" WHERE {E(u.Predicate)}" + Returning(u.Returning),
-        DbDeleteCommandTree d => $"DELETE FROM {From(d.Target)} WHERE {E(d.Predicate)}",
+            + string.Join(", ", u.SetClauses.Select(s => $"{Column(s)} = {Scalar(((DbSetClause)s).Value)}"))
+            + $" WHERE {Scalar(u.Predicate)}" + Returning(u.Returning),
+        DbDeleteCommandTree d => $"DELETE FROM {From(d.Target)} WHERE {Scalar(d.Predicate)}",
         _ => throw new NotSupportedException(tree.GetType().Name)
     };
 
-    static string Column(DbModificationClause s) => Q(((DbPropertyExpression)((DbSetClause)s).Property).Property.Name);
+    static string Column(DbModificationClause s) => Quote(((DbPropertyExpression)((DbSetClause)s).Property).Property.Name);
 
     string Returning(DbExpression returning) => returning == null ? "" : " RETURNING " + Columns(returning);
 
     string From(DbExpressionBinding b) => From(b.Expression, b.VariableName);
 
-    string From(DbExpression e, string name) => (e is DbScanExpression s ? Table(s) : $"({Select(e)})") + " AS " + Q(name);
+    string From(DbExpression e, string name) => (e is DbScanExpression s ? Table(s) : $"({Select(e)})") + " AS " + Quote(name);
 
     string Columns(DbExpression e) => e is DbNewInstanceExpression n && n.ResultType.EdmType is RowType r
-        ? string.Join(", ", n.Arguments.Select((a, i) => $"{E(a)} AS {Q(r.Properties[i].Name)}"))
-        : $"{E(e)} AS \"X\"";
+        ? string.Join(", ", n.Arguments.Select((a, i) => $"{Scalar(a)} AS {Quote(r.Properties[i].Name)}"))
+        : $"{Scalar(e)} AS \"X\"";
 
-    string Order(DbSortExpression s) => string.Join(", ", s.SortOrder.Select(k => E(k.Expression) + (k.Ascending ? "" : " DESC")));
+    string Order(DbSortExpression s) => string.Join(", ", s.SortOrder.Select(k => Scalar(k.Expression) + (k.Ascending ? "" : " DESC")));
 
     string Select(DbExpression e)
     {
@@ -156,7 +156,7 @@ class Sql(NpgsqlCommand command)
             case DbScanExpression s:
                 return "SELECT * FROM " + Table(s);
             case DbFilterExpression f:
-                return $"SELECT * FROM {From(f.Input)} WHERE {E(f.Predicate)}";
+                return $"SELECT * FROM {From(f.Input)} WHERE {Scalar(f.Predicate)}";
             case DbProjectExpression p when p.Input.Expression is DbSortExpression s:
                 alias[p.Input.VariableName] = s.Input.VariableName;
                 return $"SELECT {Columns(p.Projection)} FROM {From(s.Input)} ORDER BY {Order(s)}";
@@ -165,12 +165,12 @@ class Sql(NpgsqlCommand command)
             case DbSortExpression s:
                 return $"SELECT * FROM {From(s.Input)} ORDER BY {Order(s)}";
             case DbLimitExpression l:
-                return $"{Select(l.Argument)} LIMIT {E(l.Limit)}";
+                return $"{Select(l.Argument)} LIMIT {Scalar(l.Limit)}";
             case DbGroupByExpression g:
                 alias[g.Input.GroupVariableName] = g.Input.VariableName;
                 var row = (RowType)((CollectionType)g.ResultType.EdmType).TypeUsage.EdmType;
                 return "SELECT " + string.Join(", ", g.Aggregates.Select((a, i) =>
-                    $"CAST({((DbFunctionAggregate)a).Function.Name.ToUpperInvariant()}({string.Join(", ", a.Arguments.Select(E))}) AS {Store(a.ResultType)}) AS {Q(row.Properties[i].Name)}"))
+                    $"CAST({((DbFunctionAggregate)a).Function.Name.ToUpperInvariant()}({string.Join(", ", a.Arguments.Select(Scalar))}) AS {Store(a.ResultType)}) AS {Quote(row.Properties[i].Name)}"))
                     + " FROM " + From(g.Input.Expression, g.Input.VariableName);
             case DbNewInstanceExpression n:
                 return $"SELECT {Columns(n.Arguments[0])}";
@@ -178,23 +178,23 @@ class Sql(NpgsqlCommand command)
         throw new NotSupportedException(e.ExpressionKind.ToString());
     }
 
-    string E(DbExpression e) => e switch
+    string Scalar(DbExpression e) => e switch
     {
-        DbPropertyExpression p => $"{E(p.Instance)}.{Q(p.Property.Name)}",
-        DbVariableReferenceExpression v => Q(alias.GetValueOrDefault(v.VariableName, v.VariableName)),
+        DbPropertyExpression p => $"{Scalar(p.Instance)}.{Quote(p.Property.Name)}",
+        DbVariableReferenceExpression v => Quote(alias.GetValueOrDefault(v.VariableName, v.VariableName)),
         DbConstantExpression c => Value(c.Value, c.ResultType),
         DbNullExpression n => Value(DBNull.Value, n.ResultType),
         DbParameterReferenceExpression p => "@" + p.ParameterName,
-        DbCastExpression c => $"CAST({E(c.Argument)} AS {Store(c.ResultType)})",
-        DbComparisonExpression c => $"({E(c.Left)} {(c.ExpressionKind == DbExpressionKind.Equals ? "=" : ">")} {E(c.Right)})",
-        DbAndExpression a => $"({E(a.Left)} AND {E(a.Right)})",
-        DbOrExpression o => $"({E(o.Left)} OR {E(o.Right)})",
-        DbNotExpression n => $"(NOT {E(n.Argument)})",
-        DbIsNullExpression n => $"({E(n.Argument)} IS NULL)",
+        DbCastExpression c => $"CAST({Scalar(c.Argument)} AS {Store(c.ResultType)})",
+        DbComparisonExpression c => $"({Scalar(c.Left)} {(c.ExpressionKind == DbExpressionKind.Equals ? "=" : ">")} {Scalar(c.Right)})",
+        DbAndExpression a => $"({Scalar(a.Left)} AND {Scalar(a.Right)})",
+        DbOrExpression o => $"({Scalar(o.Left)} OR {Scalar(o.Right)})",
+        DbNotExpression n => $"(NOT {Scalar(n.Argument)})",
+        DbIsNullExpression n => $"({Scalar(n.Argument)} IS NULL)",
         DbIsEmptyExpression i => $"(NOT EXISTS ({Select(i.Argument)}))",
-        DbCaseExpression c => "(CASE" + string.Concat(c.When.Select((w, i) => $" WHEN {E(w)} THEN {E(c.Then[i])}")) + $" ELSE {E(c.Else)} END)",
-        DbFunctionExpression f => $"{f.Function.Name.ToUpperInvariant()}({string.Join(", ", f.Arguments.Select(E))})",
-        DbArithmeticExpression a => $"({E(a.Arguments[0])} {(a.ExpressionKind == DbExpressionKind.Plus ? "+" : "-")} {E(a.Arguments[1])})",
+        DbCaseExpression c => "(CASE" + string.Concat(c.When.Select((w, i) => $" WHEN {Scalar(w)} THEN {Scalar(c.Then[i])}")) + $" ELSE {Scalar(c.Else)} END)",
+        DbFunctionExpression f => $"{f.Function.Name.ToUpperInvariant()}({string.Join(", ", f.Arguments.Select(Scalar))})",
+        DbArithmeticExpression a => $"({Scalar(a.Arguments[0])} {(a.ExpressionKind == DbExpressionKind.Plus ? "+" : "-")} {Scalar(a.Arguments[1])})",
         _ => throw new NotSupportedException(e.ExpressionKind.ToString())
     };
 
