@@ -1,5 +1,5 @@
 /*
- * Runs each job against the PostgreSQL database that PROBABILITY_DB names.
+ * Migrates, writes and reads drop chances in the PostgreSQL database that PROBABILITY_DB names.
  */
 using System;
 using System.Data.Entity.Infrastructure;
